@@ -216,8 +216,10 @@ public class GameTests {
 				(int x, int y)[] free = At(4, 4, Offsets(piece));
 				Block(free);
 				Assert.False(m.isOver(), prefab.tag + " turned " + turn);
-				Block(free.Skip(1).ToArray());
-				Assert.True(m.isOver(), prefab.tag + " turned " + turn);
+				foreach((int x, int y) taken in free){
+					Block(free.Where(c => c != taken).ToArray());
+					Assert.True(m.isOver(), prefab.tag + " turned " + turn);
+				}
 				piece.transform.Rotate(new Vector3(0, 0, -90));
 			}
 		}
