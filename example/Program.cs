@@ -68,8 +68,9 @@ public static class Program {
 	// Board cell (x, y) is at world (x * 0.53, y * 0.53): the 400×640 window shows it at pixel
 	// (40x + 20, 40y + 260), with the tray below it.
 	static void AddCamera(){
-		Make<Camera>("Main Camera", 2.385f, 0.795f, -10f).orthographicSize = 4.24f;
-		GameObject.Find("Main Camera").AddComponent<ScreenSet>();
+		Camera cam = Make<Camera>("Main Camera", 2.385f, 0.795f, -10f);
+		cam.orthographicSize = 4.24f;
+		cam.gameObject.AddComponent<ScreenSet>();
 	}
 
 	static T Make<T>(string name, float x = 0, float y = 0, float z = 0) where T : Component, new(){

@@ -55,7 +55,7 @@ public class GameTests {
 		}
 	}
 
-	static GameObject Deal(manager m, int slot, GameObject prefab){
+	static GameObject Deal(int slot, GameObject prefab){
 		UnityEngine.Object.Destroy(manager.bricks[slot]);
 		return manager.bricks[slot] = UnityEngine.Object.Instantiate(prefab, manager.position[slot], Quaternion.identity);
 	}
@@ -186,12 +186,12 @@ public class GameTests {
 		Put(2, 3, m.color[0]);
 		Put(4, 5, m.color[1]);
 		Put(5, 5, m.color[1]);
-		Deal(m, 0, m.type[8]);
+		Deal(0, m.type[8]);
 		Program.Do(drop);
 		Assert.Equal((1, "6"), (Taken(), m.currentScore.text));
 		Assert.NotNull(grid.Grid[5, 5]);
 		Put(0, 1, m.color[0]);
-		GameObject bomb = Deal(m, 0, m.type[8]);
+		GameObject bomb = Deal(0, m.type[8]);
 		Program.Do("drag 100 140 0 220");
 		Assert.Equal((1, "10"), (Taken(), m.currentScore.text));
 		Assert.True(bomb == null);
