@@ -35,7 +35,11 @@ namespace UnityEngine {
 			routines.Clear();
 			pending = null;
 			scenes[name]();
-			foreach(MonoBehaviour b in Scripts()){
+			Wake(Scripts());
+		}
+
+		internal static void Wake(MonoBehaviour[] scripts){
+			foreach(MonoBehaviour b in scripts){
 				Call(b, "Awake");
 			}
 		}
@@ -104,10 +108,10 @@ namespace UnityEngine {
 			foreach(GameObject g in objects){
 				Text t = g.GetComponent<Text>();
 				Image i = g.GetComponent<Image>();
-				Vector3 p = cam.WorldToScreenPoint(g.transform.position);
 				if(t != null && g.transform.localScale != Vector3.zero){
 					text.Append($"{g.name}: {t.text}\n");
 				}else if(i != null){
+					Vector3 p = cam.WorldToScreenPoint(g.transform.position);
 					text.Append($"{g.name}: {i.sprite?.name ?? "-"} at ({p.x:0}, {p.y:0})\n");
 				}
 			}

@@ -51,9 +51,7 @@ namespace UnityEngine {
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
 			GameObject copy = Copy(original as GameObject, null);
 			copy.transform.position = position;
-			foreach(MonoBehaviour b in copy.GetComponentsInChildren<MonoBehaviour>()){
-				Engine.Call(b, "Awake");
-			}
+			Engine.Wake(copy.GetComponentsInChildren<MonoBehaviour>());
 			return copy as T;
 		}
 
