@@ -77,7 +77,7 @@ public class bomb : MonoBehaviour {
                     {
                         if (grid.Grid[i, j] != null)
                         {
-                            grid.Grid[i, j].DOScale(new Vector3(0, 0,0), 0.5f);
+                            grid.Grid[i, j].DOScale(Vector3.zero, 0.5f);
                            GameObject.Find("scriptHolder").GetComponent<manager>().
                                     addScore(2);
                         StartCoroutine(GameObject.Find("scriptHolder").GetComponent<manager>()

@@ -164,7 +164,7 @@ public class manager : MonoBehaviour {
 
 	//游戏结束做的事
 	public void over(){
-		gameOver.transform.DOScale(new Vector3(1f,1f,1f),.5f);
+		gameOver.transform.DOScale(Vector3.one,.5f);
 	}
 
 	//mute
