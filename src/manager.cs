@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 public class manager : MonoBehaviour {
 
 	public Text gameOver;
-	private Vector3 menuO;
+	private Vector3 menuOrigin;
 	public Text currentScore;
 	public Text bestScore;
 	public static GameObject next;
@@ -45,12 +45,12 @@ public class manager : MonoBehaviour {
 	}
 
 	public void openMenu(){
-		// menuO is the menu's resting position, recorded in Start, so an exact match means the
+		// menuOrigin is the menu's resting position, recorded in Start, so an exact match means the
 		// menu is closed and should slide out to targetMenu.
-		if(menu.transform.position == menuO){
+		if(menu.transform.position == menuOrigin){
 			menu.transform.DOMove(targetMenu.transform.position,0.5f,false);
 		}else{
-			menu.transform.DOMove(menuO,0.5f,false);
+			menu.transform.DOMove(menuOrigin,0.5f,false);
 		}
 	}
 
@@ -228,8 +228,8 @@ public class manager : MonoBehaviour {
 		if((bricks[0] == null) && (bricks[1] == null)){
 			for(int i = 0; i < 2; i++){
 				bricks[i] = Instantiate(type[chooseType()],position[i],Quaternion.identity);
-				foreach(SpriteRenderer sprit in bricks[i].GetComponentsInChildren<SpriteRenderer>()){//修改子物体的sprite
-					sprit.sprite = color[chooseColorValue];
+				foreach(SpriteRenderer spriteRenderer in bricks[i].GetComponentsInChildren<SpriteRenderer>()){//修改子物体的sprite
+					spriteRenderer.sprite = color[chooseColorValue];
 				}
 				chooseColorValue = chooseColor();
 			}
@@ -239,8 +239,8 @@ public class manager : MonoBehaviour {
 				bricks[0] = Instantiate(type[8],position[0],Quaternion.identity);
 			}else{
 				bricks[0] = Instantiate(type[chooseType()],position[0],Quaternion.identity);
-				foreach(SpriteRenderer sprit in bricks[0].GetComponentsInChildren<SpriteRenderer>()){
-					sprit.sprite = color[chooseColorValue];
+				foreach(SpriteRenderer spriteRenderer in bricks[0].GetComponentsInChildren<SpriteRenderer>()){
+					spriteRenderer.sprite = color[chooseColorValue];
 				}
 			}
 		}else if(bricks[1] == null){
@@ -248,8 +248,8 @@ public class manager : MonoBehaviour {
 				bricks[1] = Instantiate(type[8],position[1],Quaternion.identity);
 			}else{
 				bricks[1] = Instantiate(type[chooseType()],position[1],Quaternion.identity);
-				foreach(SpriteRenderer sprit in bricks[1].GetComponentsInChildren<SpriteRenderer>()){
-					sprit.sprite = color[chooseColorValue];
+				foreach(SpriteRenderer spriteRenderer in bricks[1].GetComponentsInChildren<SpriteRenderer>()){
+					spriteRenderer.sprite = color[chooseColorValue];
 				}
 			}
 		}
@@ -375,7 +375,7 @@ public class manager : MonoBehaviour {
 
 	private void Start () {
 		// This must be read before the menu ever moves, because openMenu compares against it.
-		menuO = menu.transform.position;
+		menuOrigin = menu.transform.position;
 		bestScore.text = PlayerPrefs.GetString("bestScore","0");
 		isMuted = PlayerPrefs.GetInt("music",0);
 		hand = PlayerPrefs.GetInt("hand",0);
