@@ -133,7 +133,7 @@ namespace UnityEngine {
 
 	public class Transform : Component {
 		Vector3 world;
-		public Vector3 localScale = new Vector3(1, 1, 1);
+		public Vector3 localScale = Vector3.one;
 		public Transform parent;
 		internal List<Transform> children = new List<Transform>();
 
